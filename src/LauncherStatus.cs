@@ -1,0 +1,13 @@
+namespace GameLauncher
+{
+    enum LauncherStatus
+    {
+        ready,
+        failed,
+        downloadingGame,
+        downloadingUpdate,
+        finishing,
+        check, 
+        GameDoesntDownload,
+    }
+}
