@@ -94,15 +94,24 @@ namespace GameLauncher
         {
             Thread.Sleep(1000);
 
-            // download update notes
-            WebClient tw = new WebClient();
-            updateFile = tw.DownloadString("http://game-updates.example/UpdateNotes.txt");
-            // download last update date
-            WebClient tw1 = new WebClient();
-            lastUpdateDate = tw1.DownloadString("http://game-updates.example/LastUpdateDate.txt");
-            // download actual game size
-            WebClient tw2 = new WebClient();
-            gameSize = tw2.DownloadString("http://game-updates.example/GameSize.txt");
+            try
+            {
+                // download update notes
+                WebClient tw = new WebClient();
+                updateFile = tw.DownloadString("http://game-updates.example/UpdateNotes.txt");
+                // download last update date
+                WebClient tw1 = new WebClient();
+                lastUpdateDate = tw1.DownloadString("http://game-updates.example/LastUpdateDate.txt");
+                // download actual game size
+                WebClient tw2 = new WebClient();
+                gameSize = tw2.DownloadString("http://game-updates.example/GameSize.txt");
+            }
+            catch (WebException ex)
+            {
+                Status = LauncherStatus.failed;
+                MessageBox.Show(String.Format("Error checking for game updates: {0}", ex));
+                return;
+            }
 
             WebClient tw3 = new WebClient();
             try
@@ -172,6 +181,13 @@ namespace GameLauncher
 
         private void DownloadUpdateCompletedCallback(object sender, AsyncCompletedEventArgs e)
         {
+            if (e.Error != null || e.Cancelled)
+            {
+                Status = LauncherStatus.failed;
+                MessageBox.Show(String.Format("Error downloading game update: {0}", e.Error));
+                return;
+            }
+
             WebClient tw = new WebClient();
             OVersion = tw.DownloadString("http://game-updates.example/Version.txt");
             File.WriteAllText(versionFile, OVersion);
@@ -236,11 +252,11 @@ namespace GameLauncher
             if (tbps > 1000)
             {
                 if (tbps > 1000000) {
-                    this.BytesPerSecond.Content = tbps + " Mio/ms";
+                    this.BytesPerSecond.Content = tbps / 1000000 + " Mio/ms";
                 }
                 else
                 {
-                    this.BytesPerSecond.Content = tbps + " Kio/ms";
+                    this.BytesPerSecond.Content = tbps / 1000 + " Kio/ms";
                 }
 
             }

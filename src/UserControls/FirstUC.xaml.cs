@@ -29,7 +29,7 @@ namespace GameLauncher.UserControls
             InitializeComponent();
             rootPath = Directory.GetCurrentDirectory();
             VersionL = Path.Combine(rootPath, "VersionL.txt");
-            UpdateLauncherZip = Path.Combine(rootPath, "Launcher.zip");
+            UpdateLauncherZip = Path.Combine(rootPath, "UpdateLauncher.zip");
             LauncherZip = Path.Combine(rootPath, "Launcher.zip");
             try
             {
@@ -62,7 +62,7 @@ namespace GameLauncher.UserControls
         {
             //Changement du répertoire courant à la racine
             Directory.SetCurrentDirectory(rootPath);
-            UpdateLauncherZip = Path.Combine(Directory.GetCurrentDirectory(), "Launcher.zip");
+            UpdateLauncherZip = Path.Combine(Directory.GetCurrentDirectory(), "UpdateLauncher.zip");
 
             //Vérification de tous les fichiers, si il y en a un qui manque, mise à jour du logiciel
             if (File.Exists(Path.Combine(PathLauncher, "FinishUpdateLauncher.deps.json")))
@@ -134,7 +134,16 @@ namespace GameLauncher.UserControls
                 Status = LauncherStatus.check;
                 var webClient = new WebClient();
                 Version localVersion = new Version(File.ReadAllText(VersionL));
-                Version onlineVersion = new Version(webClient.DownloadString("http://updates.gamesite.example/Launcher/Version.txt"));
+                Version onlineVersion;
+                try
+                {
+                    onlineVersion = new Version(webClient.DownloadString("http://updates.gamesite.example/Launcher/Version.txt"));
+                }
+                catch (WebException)
+                {
+                    Status = LauncherStatus.failed;
+                    return;
+                }
                 if (onlineVersion.IsDifferentThan(localVersion))
                 {
                     Status = LauncherStatus.downloadingUpdate;
@@ -210,6 +219,12 @@ namespace GameLauncher.UserControls
         /// <param name="e"></param>
         private void DownloadUpdateCompletedCallback(object sender, AsyncCompletedEventArgs e)
         {
+            if (e.Error != null || e.Cancelled)
+            {
+                Status = LauncherStatus.failed;
+                return;
+            }
+
             File.WriteAllText(Path.Combine(rootPath, "Launcher", "WorkingDirectory.txt"), rootPath);
             var PathLauncher = Path.Combine(rootPath, "Launcher");
             Directory.SetCurrentDirectory(PathLauncher);
@@ -226,11 +241,20 @@ namespace GameLauncher.UserControls
         /// <param name="e"></param>
         private void PrgmUpdateCompletedCallback(object sender, AsyncCompletedEventArgs e)
         {
+            if (e.Error != null || e.Cancelled)
+            {
+                Status = LauncherStatus.failed;
+                return;
+            }
+
             ZipFile.ExtractToDirectory(UpdateLauncherZip, rootPath, true);
             File.Delete(UpdateLauncherZip);
             File.WriteAllText(Path.Combine(rootPath, "Launcher", "WorkingDirectory.txt"), rootPath);
 
-            File.WriteAllText(VersionL, "1.0.0");
+            if (!File.Exists(VersionL))
+            {
+                File.WriteAllText(VersionL, "1.0.0");
+            }
             VersionText.Content = File.ReadAllText(VersionL);
         }
 
