@@ -127,7 +127,7 @@ namespace GameLauncher.UserControls
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void NotesMiseajour_Click(object sender, RoutedEventArgs e)
+        private void CheckUpdatesLauncher_Click(object sender, RoutedEventArgs e)
         {
             if (File.Exists(VersionL))
             {
