@@ -197,7 +197,7 @@ namespace GameLauncher
             this.Uninstall.Visibility = Visibility.Visible;
             
             Status = LauncherStatus.ready;
-            this.BytesPerSecond.Visibility = Visibility.Hidden;
+            this.DownloadSpeed.Visibility = Visibility.Hidden;
             this.PBTelechargement.Visibility = Visibility.Hidden;
             this.PourcentageTelechargement.Visibility = Visibility.Hidden;
         }
@@ -233,39 +233,39 @@ namespace GameLauncher
                 return;
             }
 
-            long tbps = long.Parse("0");
+            long bytesPerMs = 0;
             DateTime nowDateTime = DateTime.Now;
             TimeSpan ts = nowDateTime - lastUpdate;
-            long rbytes = bytes - lastBytes; //received bytes (rbytes)
+            long receivedBytes = bytes - lastBytes;
 
             TotalBytes += bytes;
 
             try
             {
-                tbps = rbytes / (long)ts.TotalMilliseconds;
+                bytesPerMs = receivedBytes / (long)ts.TotalMilliseconds;
             }
             catch
             {
                 //ignored. 0 value.
             }
 
-            if (tbps > 1000)
+            if (bytesPerMs > 1000)
             {
-                if (tbps > 1000000) {
-                    this.BytesPerSecond.Content = tbps / 1000000 + " Mio/ms";
+                if (bytesPerMs > 1000000) {
+                    this.DownloadSpeed.Content = bytesPerMs / 1000000 + " Mio/ms";
                 }
                 else
                 {
-                    this.BytesPerSecond.Content = tbps / 1000 + " Kio/ms";
+                    this.DownloadSpeed.Content = bytesPerMs / 1000 + " Kio/ms";
                 }
 
             }
             else
             {
-                this.BytesPerSecond.Content = tbps + " o/ms";
+                this.DownloadSpeed.Content = bytesPerMs + " o/ms";
             }
 
-            this.BytesPerSecond.Visibility = Visibility.Visible;
+            this.DownloadSpeed.Visibility = Visibility.Visible;
 
             lastBytes = bytes;
             lastUpdate = nowDateTime;
@@ -280,7 +280,7 @@ namespace GameLauncher
 
         private void DownloadGameCompletedCallback(object sender, AsyncCompletedEventArgs e)
         {
-            this.BytesPerSecond.Visibility = Visibility.Hidden;
+            this.DownloadSpeed.Visibility = Visibility.Hidden;
             this.PBTelechargement.Visibility = Visibility.Hidden;
             this.PourcentageTelechargement.Visibility = Visibility.Hidden;
 
