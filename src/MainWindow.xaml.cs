@@ -94,17 +94,15 @@ namespace GameLauncher
         {
             Thread.Sleep(1000);
 
+            WebClient webClient = new WebClient();
             try
             {
                 // download update notes
-                WebClient tw = new WebClient();
-                updateFile = tw.DownloadString("http://game-updates.example/UpdateNotes.txt");
+                updateFile = webClient.DownloadString("http://game-updates.example/UpdateNotes.txt");
                 // download last update date
-                WebClient tw1 = new WebClient();
-                lastUpdateDate = tw1.DownloadString("http://game-updates.example/LastUpdateDate.txt");
+                lastUpdateDate = webClient.DownloadString("http://game-updates.example/LastUpdateDate.txt");
                 // download actual game size
-                WebClient tw2 = new WebClient();
-                gameSize = tw2.DownloadString("http://game-updates.example/GameSize.txt");
+                gameSize = webClient.DownloadString("http://game-updates.example/GameSize.txt");
             }
             catch (WebException ex)
             {
@@ -113,11 +111,10 @@ namespace GameLauncher
                 return;
             }
 
-            WebClient tw3 = new WebClient();
             try
             {
                 Version localL = new Version(File.ReadAllText(VersionL));
-                Version onlineL = new Version(tw3.DownloadString("http://game-updates.example/Launcher/Version.txt"));
+                Version onlineL = new Version(webClient.DownloadString("http://game-updates.example/Launcher/Version.txt"));
 
                 if (onlineL.IsDifferentThan(localL))
                 {
@@ -138,7 +135,6 @@ namespace GameLauncher
                     VersionText.Text = localVersion.ToString();
 
                     // update check - download server version file
-                    WebClient webClient = new WebClient();
                     Version onlineVersion = new Version(webClient.DownloadString("http://game-updates.example/Version.txt"));
                     
                     if (onlineVersion.IsDifferentThan(localVersion))
@@ -188,8 +184,8 @@ namespace GameLauncher
                 return;
             }
 
-            WebClient tw = new WebClient();
-            OVersion = tw.DownloadString("http://game-updates.example/Version.txt");
+            WebClient webClient = new WebClient();
+            OVersion = webClient.DownloadString("http://game-updates.example/Version.txt");
             File.WriteAllText(versionFile, OVersion);
             VersionText.Text = OVersion;
             gameVersion = OVersion;
@@ -208,13 +204,13 @@ namespace GameLauncher
             {
                 Status = LauncherStatus.downloadingGame;
 
-                WebClient tw = new WebClient();
+                WebClient webClient = new WebClient();
 
-               _onlineVersion = new Version(tw.DownloadString("http://game-updates.example/Version.txt"));
+                _onlineVersion = new Version(webClient.DownloadString("http://game-updates.example/Version.txt"));
                 
-                tw.DownloadFileCompleted += new AsyncCompletedEventHandler(DownloadGameCompletedCallback);
-                tw.DownloadFileAsync(new System.Uri("http://game-updates.example/WindowsNoEditor.zip"), gameZip, _onlineVersion);
-                tw.DownloadProgressChanged += (sender, e) => progressChanged(e.BytesReceived, e);
+                webClient.DownloadFileCompleted += new AsyncCompletedEventHandler(DownloadGameCompletedCallback);
+                webClient.DownloadFileAsync(new System.Uri("http://game-updates.example/WindowsNoEditor.zip"), gameZip, _onlineVersion);
+                webClient.DownloadProgressChanged += (sender, e) => progressChanged(e.BytesReceived, e);
             }
             catch (Exception ex)
             {
