@@ -17,7 +17,7 @@ namespace GameLauncher.UserControls
     {
         private string rootPath;
         private string LauncherZip;
-        private string Internet = @"C:/Program Files (x86)/Microsoft/Edge/Application/msedge.exe";
+        private string browserPath = @"C:/Program Files (x86)/Microsoft/Edge/Application/msedge.exe";
         private string VersionL;
         private string UpdateLauncherZip;
 
@@ -48,8 +48,7 @@ namespace GameLauncher.UserControls
         /// </summary>
         private void DownloadUpdateLauncher()
         {
-            WebClient webClient;
-            webClient = new WebClient();
+            WebClient webClient = new WebClient();
             webClient.DownloadFileCompleted += new System.ComponentModel.AsyncCompletedEventHandler(PrgmUpdateCompletedCallback);
             webClient.DownloadFileAsync(new Uri("http://updates.gamesite.example/Launcher/Launcher.zip"), UpdateLauncherZip);
         }
@@ -62,7 +61,6 @@ namespace GameLauncher.UserControls
         {
             //Changement du répertoire courant à la racine
             Directory.SetCurrentDirectory(rootPath);
-            UpdateLauncherZip = Path.Combine(Directory.GetCurrentDirectory(), "UpdateLauncher.zip");
 
             //Vérification de tous les fichiers, si il y en a un qui manque, mise à jour du logiciel
             if (File.Exists(Path.Combine(PathLauncher, "FinishUpdateLauncher.deps.json")))
@@ -106,7 +104,6 @@ namespace GameLauncher.UserControls
             {
                 DownloadUpdateLauncher();
             }
-            LauncherZip = Path.Combine(rootPath, "Launcher.zip");
 
             if (File.Exists(VersionL))
             {
@@ -119,7 +116,6 @@ namespace GameLauncher.UserControls
                 webClient.DownloadFileCompleted += new System.ComponentModel.AsyncCompletedEventHandler(DownloadUpdateCompletedCallback);
                 webClient.DownloadFileAsync(new Uri("http://updates.gamesite.example/Launcher/GameLauncher.zip"), LauncherZip);
             }
-            Internet = @"C:/Program Files (x86)/Microsoft/Edge/Application/msedge.exe";
         }
 
         /// <summary>
@@ -147,9 +143,8 @@ namespace GameLauncher.UserControls
                 if (onlineVersion.IsDifferentThan(localVersion))
                 {
                     Status = LauncherStatus.downloadingUpdate;
-                    var webClient2 = new WebClient();
-                    webClient2.DownloadFileCompleted += new System.ComponentModel.AsyncCompletedEventHandler(DownloadUpdateCompletedCallback);
-                    webClient2.DownloadFileAsync(new Uri("http://updates.gamesite.example/Launcher/GameLauncher.zip"), LauncherZip);
+                    webClient.DownloadFileCompleted += new System.ComponentModel.AsyncCompletedEventHandler(DownloadUpdateCompletedCallback);
+                    webClient.DownloadFileAsync(new Uri("http://updates.gamesite.example/Launcher/GameLauncher.zip"), LauncherZip);
                 }
                 else
                 {
@@ -275,7 +270,7 @@ namespace GameLauncher.UserControls
         /// <param name="e"></param>
         private void VisiterSite_Click(object sender, RoutedEventArgs e)
         {
-           Process.Start(Internet, "https://www.gamesite.example");
+           Process.Start(browserPath, "https://www.gamesite.example");
         }
 
         /// <summary>
@@ -285,7 +280,7 @@ namespace GameLauncher.UserControls
         /// <param name="e"></param>
         private void VisiterDalvoTor_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start(Internet, "https://www.studio.gamesite.example");
+            Process.Start(browserPath, "https://www.studio.gamesite.example");
         }
 
         /// <summary>
@@ -295,7 +290,7 @@ namespace GameLauncher.UserControls
         /// <param name="e"></param>
         private void Contact_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start(Internet, "https://www.gamesite.example/fr/contacts.html");
+            Process.Start(browserPath, "https://www.gamesite.example/fr/contacts.html");
         }
 
         /// <summary>
@@ -305,7 +300,7 @@ namespace GameLauncher.UserControls
         /// <param name="e"></param>
         private void SiteUpdate_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start(Internet, "http://news.gamesite.example/");
+            Process.Start(browserPath, "http://news.gamesite.example/");
         }
 
         /// <summary>
@@ -315,7 +310,7 @@ namespace GameLauncher.UserControls
         /// <param name="e"></param>
         private void OfficialSite_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start(Internet, "http://play.gamesite.example/runaway");
+            Process.Start(browserPath, "http://play.gamesite.example/runaway");
         }
 
     }
