@@ -10,8 +10,6 @@ namespace GameLauncher
     {
         public Settings()
         {
-            // Loads Settings.xaml and assigns named fields such as NotesMiseajour, so it must run
-            // first.
             InitializeComponent();
         }
     }

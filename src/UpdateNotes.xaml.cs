@@ -13,10 +13,6 @@ namespace GameLauncher
             InitializeComponent();
         }
 
-        /// <summary>
-        /// Bound by name from the Click attribute in UpdateNotes.xaml, so renaming it needs both
-        /// changed.
-        /// </summary>
         private void CloseBttn_Click(object sender, RoutedEventArgs e)
         {
             this.Close();
